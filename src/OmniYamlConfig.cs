@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 
 namespace OmniConfigCs
@@ -37,19 +39,23 @@ namespace OmniConfigCs
             string YamlValue = "";
             List<string> newLines = new List<string>();
             
-            // Bools are lowercased to match YAML's true/false; any type other than bool, int or
-            // string is written as an empty value.
-            if (Value.GetType() == typeof(bool))
+            // Bools are lowercased to match YAML's true/false; any other value is written as its
+            // invariant-culture text, and null as an empty value.
+            if (Value is bool)
             {
                 YamlValue = Value.ToString().ToLower();
             }
-            else if (Value.GetType() == typeof(int))
+            else if (Value is int)
             {
                 YamlValue = Value.ToString();
             }
-            else if (Value.GetType() == typeof(string))
+            else if (Value is string)
             {
                 YamlValue = Value.ToString();
+            }
+            else if (Value != null)
+            {
+                YamlValue = Convert.ToString(Value, CultureInfo.InvariantCulture);
             }
             
             if (File.Exists(YamlFile))
@@ -93,9 +99,7 @@ namespace OmniConfigCs
             {
                 foreach (string line in newLines)
                 {
-                    // Trimming strips the leading indentation from every line, which flattens any
-                    // nested YAML in the file.
-                    sw.WriteLine(line.Trim());
+                    sw.WriteLine(line);
                 }
             }
         }
