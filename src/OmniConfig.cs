@@ -107,6 +107,10 @@ namespace OmniConfigCs
 
         public void Save()
         {
+            if (!Directory.Exists(_baseConfigPath))
+            {
+                Directory.CreateDirectory(_baseConfigPath);
+            }
             omniFileAttributes.RemoveReadOnlyAttributes(_configFilePath);
             Toml.WriteFile(tomlDict, _configFilePath);
         }

@@ -34,9 +34,9 @@ namespace OmniConfigCs
             Dictionary<string, dynamic> tomlDict = new Dictionary<string, dynamic>();
             if (File.Exists(TomlFile))
             {
-                // If the file exists but fails to parse, LoadToml returns null and the ContainsKey
-                // call below throws.
-                tomlDict = LoadToml(TomlFile);
+                // A file that exists but fails to parse throws here with the parser's error, and
+                // is left unwritten.
+                tomlDict = Toml.ReadFile(TomlFile).ToDictionary();
             }
 
             Dictionary<string, dynamic> headerDict = new Dictionary<string, dynamic>();
@@ -53,6 +53,11 @@ namespace OmniConfigCs
 
             headerDict.Add(Key, Value);
             tomlDict.Add(Header, headerDict);
+            string directory = Path.GetDirectoryName(TomlFile);
+            if (!string.IsNullOrEmpty(directory) && !Directory.Exists(directory))
+            {
+                Directory.CreateDirectory(directory);
+            }
             omniFileAttributes.RemoveReadOnlyAttributes(TomlFile);
             // The whole file is rewritten from the parsed table, so comments and layout in the
             // original are not kept.

@@ -41,7 +41,7 @@ namespace OmniConfigCs.Tests
         [Fact]
         public void TomlConfigSetsAndGetsKeysUnderHeaders()
         {
-            string file = Path.Join(Folder, "new.toml");
+            string file = Path.Join(Folder, "missing", "new.toml");
             OmniTomlConfig toml = new OmniTomlConfig();
             toml.SetTomlKeyValue(file, "first", "key", "old");
             toml.SetTomlKeyValue(file, "second", "count", 3);
@@ -70,7 +70,7 @@ namespace OmniConfigCs.Tests
         }
 
         [Fact]
-        public void YamlConfigWritesBoolsIntsAndStringsAndReplacesAKeysLine()
+        public void YamlConfigWritesValuesAndReplacesAKeysLineKeepingNestedOnes()
         {
             string file = Path.Join(Folder, "missing", "config.yaml");
             OmniYamlConfig yaml = new OmniYamlConfig();
@@ -78,11 +78,20 @@ namespace OmniConfigCs.Tests
             yaml.SetYamlKeyValue(file, "count", 3);
             yaml.SetYamlKeyValue(file, "name", "viewer");
             yaml.SetYamlKeyValue(file, "count", 4);
+            yaml.SetYamlKeyValue(file, "ratio", 1.5);
+            yaml.SetYamlKeyValue(file, "empty", null);
 
             Assert.Equal("true", yaml.GetYamlKeyValue(file, "enabled"));
             Assert.Equal("4", yaml.GetYamlKeyValue(file, "count"));
             Assert.Equal("viewer", yaml.GetYamlKeyValue(file, "name"));
-            Assert.Equal(3, File.ReadAllLines(file).Length);
+            Assert.Equal("1.5", yaml.GetYamlKeyValue(file, "ratio"));
+            Assert.Equal("", yaml.GetYamlKeyValue(file, "empty"));
+            Assert.Equal(5, File.ReadAllLines(file).Length);
+
+            File.WriteAllText(file, "server:\n  host: a\n  ports:\n    - 1\nname: old\n");
+            yaml.SetYamlKeyValue(file, "name", "new");
+            Assert.Equal("server:\n  host: a\n  ports:\n    - 1\nname: new\n",
+                File.ReadAllText(file).Replace("\r\n", "\n"));
         }
 
         [Fact]

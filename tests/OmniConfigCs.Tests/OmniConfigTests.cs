@@ -70,11 +70,13 @@ namespace OmniConfigCs.Tests
         [Fact]
         public void SetSaveAndReloadWriteTheFileAndPickUpItsRoots()
         {
-            Environment.SetEnvironmentVariable("OMNI_CONFIG_PATH", Folder);
+            // The config folder does not exist yet, as on a first run.
+            string folder = Path.Join(Folder, "config");
+            Environment.SetEnvironmentVariable("OMNI_CONFIG_PATH", folder);
             OmniConfig first = new OmniConfig();
             first.Set("paths", "data_root", "/old");
             first.Save();
-            Assert.True(File.Exists(Path.Join(Folder, "omniverse.toml")));
+            Assert.True(File.Exists(Path.Join(folder, "omniverse.toml")));
 
             OmniConfig second = new OmniConfig();
             Assert.Equal("/old", second.BaseDataPath);
