@@ -15,7 +15,7 @@ namespace OmniConfigCs
         
         private Dictionary<string, dynamic> tomlDict = null;
         private bool _isWindows;
-        private string _locaAppData = null;
+        private string _localAppData = null;
         private string _homePath = null;
         private static readonly string _nvidiaRootDirName = ".nvidia-omniverse";
         private string _configFilePath = null; // platform dependent
@@ -55,7 +55,7 @@ namespace OmniConfigCs
             {
                 // Only Windows reads LOCALAPPDATA; on other platforms it stays null and the XDG
                 // variables or the home folder are used instead.
-                _locaAppData = Environment.GetEnvironmentVariable("LOCALAPPDATA");
+                _localAppData = Environment.GetEnvironmentVariable("LOCALAPPDATA");
             }
             GetHomePath();
             GetBaseConfigPath();
@@ -212,7 +212,7 @@ namespace OmniConfigCs
             string basePathWithPlatformDependentPath;
             if (_isWindows)
             {
-                basePathWithPlatformDependentPath = _locaAppData;
+                basePathWithPlatformDependentPath = _localAppData;
             }
             else
             {
@@ -232,7 +232,7 @@ namespace OmniConfigCs
         {
             if (_isWindows)
             {
-                _baseCachePath = Path.Join(_locaAppData, "ov", "cache");
+                _baseCachePath = Path.Join(_localAppData, "ov", "cache");
             }
             else
             {
@@ -253,7 +253,7 @@ namespace OmniConfigCs
             string basePathWithPlatformDependentPath;
             if (_isWindows)
             {
-                basePathWithPlatformDependentPath = _locaAppData;
+                basePathWithPlatformDependentPath = _localAppData;
             }
             else
             {
